@@ -57,7 +57,7 @@ namespace Sierra2
 			}
 			else
 			{
-				fs = File.Open(name, FileMode.Open);
+				fs = File.Open(name, FileMode.Open, FileAccess.Read, FileShare.Read);
 				name = Path.GetFileName(name);
 			}
 
@@ -72,14 +72,17 @@ namespace Sierra2
 					{ // Calculate uncompressed size
 						current_len = gzip.Read(data_size, 0, 4);
 						total_len += current_len;
-					} while (current_len == 4);
+					} while (current_len > 0);
 				}
 				fs.Position = 0;
 				assemblyData = new Byte[total_len];
 
 				using (var gzip = new System.IO.Compression.GZipStream(fs, System.IO.Compression.CompressionMode.Decompress))
 				{
-					gzip.Read(assemblyData, 0, total_len);
+					// Read may return fewer bytes than asked for, so read until the buffer is full.
+					int offset = 0;
+					while (offset < total_len && (current_len = gzip.Read(assemblyData, offset, total_len - offset)) > 0)
+						offset += current_len;
 				}
 				name = name.Replace(".gz.dll", ".dll");
 			}

@@ -182,7 +182,16 @@ namespace Sierra2
 						RandomSleep.About(765);
 						if (plugin == null)
 							continue;
-						var result = plugin.UpdateModule();
+						Dictionary<Guid, Action<Model>> result;
+						try
+						{
+							result = plugin.UpdateModule();
+						}
+						catch (Exception ex) // A failing plugin does not keep the ones after it from their poll
+						{
+							ConsoleTrace.TraceError(ex.ToString());
+							continue;
+						}
 						if (result != null)
 						{
 							// UpdateModule can add or replace handlers while running.
@@ -198,7 +207,8 @@ namespace Sierra2
 				catch (ThreadAbortException)
 				{
 					// Only a thread abort ends the loop. Any other exception is logged and the
-					// next pass starts again from the first plugin.
+					// next pass starts again from the first plugin; one thrown by a plugin's
+					// UpdateModule is logged above and the pass goes on with the next plugin.
 					break;
 				}
 				catch (Exception ex)

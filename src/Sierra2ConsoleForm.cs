@@ -44,10 +44,14 @@ namespace Sierra2
 			// While paused, or while fewer than three lines are buffered, the line is only
 			// buffered. Unpaused lines therefore reach the list in batches of four: three
 			// buffered, then a fourth that flushes all of them.
-			if (list_paused || buffer.Count < 3)
+			// Lines come from several threads, so the buffer is only touched under its lock.
+			lock (buffer)
 			{
-				buffer.Add(new ListItem(s, c));
-				return;
+				if (list_paused || buffer.Count < 3)
+				{
+					buffer.Add(new ListItem(s, c));
+					return;
+				}
 			}
 
 			// Invoke re-enters this method on the UI thread, where the buffer count still passes
@@ -71,17 +75,20 @@ namespace Sierra2
 			{
 				FormConsole.BeginUpdate();
 
-				buffer.Add(new ListItem(s, c));
-				foreach (var item in buffer)
+				lock (buffer)
 				{
-					FormConsole.Items.Add(item);
-					// Dropping the oldest entry keeps the list at no more than MAX_LIST_ITEMS
-					// lines.
-					if (FormConsole.Items.Count > MAX_LIST_ITEMS)
-						FormConsole.Items.RemoveAt(0);
-					FormConsole.ScrollToBottom();
+					buffer.Add(new ListItem(s, c));
+					foreach (var item in buffer)
+					{
+						FormConsole.Items.Add(item);
+						// Dropping the oldest entry keeps the list at no more than MAX_LIST_ITEMS
+						// lines.
+						if (FormConsole.Items.Count > MAX_LIST_ITEMS)
+							FormConsole.Items.RemoveAt(0);
+						FormConsole.ScrollToBottom();
+					}
+					buffer.Clear();
 				}
-				buffer.Clear();
 
 				FormConsole.EndUpdate();
 			}
@@ -99,18 +106,21 @@ namespace Sierra2
 			// the pause.
 			if (list_paused)
 			{
-				if (buffer.Count > 0)
+				lock (buffer)
 				{
-					FormConsole.BeginUpdate();
-					foreach (var item in buffer)
+					if (buffer.Count > 0)
 					{
-						FormConsole.Items.Add(item);
-						if (FormConsole.Items.Count > MAX_LIST_ITEMS)
-							FormConsole.Items.RemoveAt(0);
-						FormConsole.ScrollToBottom();
+						FormConsole.BeginUpdate();
+						foreach (var item in buffer)
+						{
+							FormConsole.Items.Add(item);
+							if (FormConsole.Items.Count > MAX_LIST_ITEMS)
+								FormConsole.Items.RemoveAt(0);
+							FormConsole.ScrollToBottom();
+						}
+						buffer.Clear();
+						FormConsole.EndUpdate();
 					}
-					buffer.Clear();
-					FormConsole.EndUpdate();
 				}
 				button1.Text = "Unpause Scrolling";
 			}
@@ -128,9 +138,10 @@ namespace Sierra2
 			ListItem item = (ListItem)FormConsole.Items[index];
 
 			e.DrawBackground();
-			e.Graphics.DrawString(item.Text, e.Font, new SolidBrush(item.Color),
-				new PointF(FormConsole.GetItemRectangle(index).Location.X, FormConsole.GetItemRectangle(index).Location.Y)
-			);
+			using (var brush = new SolidBrush(item.Color))
+				e.Graphics.DrawString(item.Text, e.Font, brush,
+					new PointF(FormConsole.GetItemRectangle(index).Location.X, FormConsole.GetItemRectangle(index).Location.Y)
+				);
 			e.DrawFocusRectangle();
 		}
 

@@ -14,6 +14,28 @@ using Xunit;
 
 namespace Sierra2.Tests
 {
+	// Comes before TestPlugin, so it is polled first in each pass.
+	public class BrokenPollPlugin : IPlugin
+	{
+		public void SetAppDataPath(string path)
+		{
+		}
+
+		public void SetMessageHandler(MessageHandler handler)
+		{
+		}
+
+		public Dictionary<Guid, Action<Model>> InitModule()
+		{
+			return new Dictionary<Guid, Action<Model>>();
+		}
+
+		public Dictionary<Guid, Action<Model>> UpdateModule()
+		{
+			throw new InvalidOperationException("every poll fails");
+		}
+	}
+
 	public class TestPlugin : IPlugin
 	{
 		public static readonly Guid Echo = new Guid("00000000-0000-0000-0000-0000000ec401");

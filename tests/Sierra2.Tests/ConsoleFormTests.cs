@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using Sierra2.Backend;
 using Xunit;
@@ -58,6 +59,38 @@ namespace Sierra2.Tests
 					form.AppendText("line " + i);
 				Assert.Equal(1000, list.Items.Count);
 				Assert.Equal("line 4", ((Sierra2ConsoleForm.ListItem)list.Items[0]).Text);
+			}
+		}
+
+		[Fact]
+		public void LinesFromOtherThreadsAreAllKept()
+		{
+			using (var form = OpenForm(out ListBox list, out Button button))
+			{
+				var errors = new List<Exception>();
+				var writers = new List<Thread>();
+				for (int t = 0; t < 4; t++)
+				{
+					writers.Add(new Thread(() =>
+					{
+						try
+						{
+							for (int i = 0; i < 250; i++)
+								form.AppendText("line " + i);
+						}
+						catch (Exception ex)
+						{
+							lock (errors) errors.Add(ex);
+						}
+					}));
+					writers[t].Start();
+				}
+				while (writers.Exists(w => w.IsAlive))
+					Application.DoEvents();
+				button.PerformClick();
+
+				Assert.Empty(errors);
+				Assert.Equal(1000, list.Items.Count);
 			}
 		}
 

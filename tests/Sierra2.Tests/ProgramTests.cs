@@ -17,9 +17,10 @@ namespace Sierra2.Tests
 		public readonly Process Process;
 		readonly StringBuilder output = new StringBuilder();
 
-		public Run(string exe, string args)
+		/// <param name="as_user">Runs it as the unprivileged user nobody.</param>
+		public Run(string exe, string args, bool as_user = false)
 		{
-			var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args);
+			var info = new ProcessStartInfo(as_user ? "setpriv" : "mono", (as_user ? "--reuid=nobody --regid=nogroup --clear-groups mono " : "") + "\"" + exe + "\" " + args);
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			// Keeps the app data folder, and the Temp folder it empties, out of the user's own.
@@ -60,7 +61,8 @@ namespace Sierra2.Tests
 			using (var gzip = new GZipStream(File.Create(Path.Combine(dir, "Sierra2.Backend.Example.gz.dll")), CompressionMode.Compress))
 				plain.CopyTo(gzip);
 
-			using (var run = new Run(Path.Combine(dir, "Sierra2.exe"), "-debug"))
+			// The folder is root's, as a program folder that a normal user may only read.
+			using (var run = new Run(Path.Combine(dir, "Sierra2.exe"), "-debug", true))
 			{
 				BackendFixture.WaitUntil(() => run.Output.Contains("No connection to UI"));
 				Assert.Contains("Loaded assembly Sierra2.Backend.Example,", run.Output);
