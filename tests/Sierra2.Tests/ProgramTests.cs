@@ -20,7 +20,10 @@ namespace Sierra2.Tests
 		/// <param name="as_user">Runs it as the unprivileged user nobody.</param>
 		public Run(string exe, string args, bool as_user = false)
 		{
-			var info = new ProcessStartInfo(as_user ? "setpriv" : "mono", (as_user ? "--reuid=nobody --regid=nogroup --clear-groups mono " : "") + "\"" + exe + "\" " + args);
+			string command = "\"" + exe + "\" " + args;
+			var info = as_user
+				? new ProcessStartInfo("setpriv", "--reuid=nobody --regid=nogroup --clear-groups mono " + command)
+				: new ProcessStartInfo("mono", command);
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			// Keeps the app data folder, and the Temp folder it empties, out of the user's own.
