@@ -29,8 +29,7 @@ namespace Sierra2
 			string singleLine = "{ID-"+s.Substring(s.Length-5)+"} " + device.Name.ToString() + ", " + (string)device.Value;
 			if (device.Parameter != null)
 			{
-				List<KeyValuePair<string, TextObject>> pair_list = device.Parameter.ToList();
-				foreach (var x in pair_list)
+				foreach (var x in device.Parameter.ToList())
 					singleLine += "\r\n  " + x.Key.ToString() +": "+ (string)x.Value;
 			}
 			ConsoleTrace.TraceInformation(singleLine);
@@ -77,7 +76,7 @@ namespace Sierra2
 
 		public ConsoleApp(string application_path, bool console_mode)
 		{
-			Type[] type_list2 = new Type[]
+			Type[] serialized_types = new Type[]
 			{
 				typeof(ParameterList),
 				typeof(Model),
@@ -91,7 +90,7 @@ namespace Sierra2
 			};
 
 			// Generate a serializer with target types for speed
-			Serializer.Initialize(type_list2);
+			Serializer.Initialize(serialized_types);
 
 			msg_server = new MessageServer(DispatchMessage);
 			Config.Init(); // Initialize after net is up
@@ -99,22 +98,19 @@ namespace Sierra2
 
 			foreach (var kvPair in Program.Assemblies)
 			{
-				bool should_load = Matches(kvPair.Key);
-				if (!should_load)
+				if (!Matches(kvPair.Key))
 					continue;
 
 				{ // Plugin looks good so try to init it
 					var assem = kvPair.Value;
 					ConsoleTrace.TraceInformation("Loaded assembly " + assem.GetName());
-					var o = assem.GetTypes();
-					foreach (Type type in o)
+					foreach (Type type in assem.GetTypes())
 					{
 						// Find plugin interface 
 						if (type.GetInterface("IPlugin") == null)
 							continue;
 
-						var l = assem.GetType(type.FullName);
-						var obj = (IPlugin)l.Assembly.CreateInstance(l.FullName);
+						var obj = (IPlugin)assem.CreateInstance(type.FullName);
 						Dictionary<Guid, Action<Model>> result;
 						// If a plugin throws here, it is logged, its handlers are not registered
 						// and it is never polled.
@@ -150,12 +146,7 @@ namespace Sierra2
 			// alive. Otherwise console_thread loops forever and this constructor never returns.
 			if (console_mode)
 			{
-				var thread_wrapper = new Action(() =>
-				{
-					console_thread();
-				});
-
-				var t = new Thread(new ThreadStart(thread_wrapper));
+				var t = new Thread(console_thread);
 				t.Name = "Update Plugins Thread";
 
 				t.IsBackground = true;
