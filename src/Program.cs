@@ -17,7 +17,7 @@ namespace Sierra2
 		public static Dictionary<String, Assembly> Assemblies = new Dictionary<String, Assembly>();
 		static Assembly executingAssembly = Assembly.GetExecutingAssembly();
 
-		#region App.config loading
+		#region Assembly loading
 
 		/// <summary>
 		/// Wait for the previous instance to destroy itself on update
@@ -27,12 +27,11 @@ namespace Sierra2
 			// An empty name means the current process name.
 			if (currPrsName == "")
 				currPrsName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
-			var allProcesses = System.Diagnostics.Process.GetProcesses();
-			var currProcess = System.Diagnostics.Process.GetProcessesByName(currPrsName);
+			var sameNameProcesses = System.Diagnostics.Process.GetProcessesByName(currPrsName);
 			// More than one process with this name means another instance is running. The checks
 			// wait 500, 1000 and then 2000 ms, about 3.5 s in all. If an extra instance is still
 			// present after the last wait, this returns true.
-			if (currProcess.Length > 1)
+			if (sameNameProcesses.Length > 1)
 			{
 				System.Threading.Thread.Sleep(delay);
 				return delay >= 2000 ? true : getPrevInstance(currPrsName, delay * 2);
@@ -43,7 +42,7 @@ namespace Sierra2
 		static void AddAssembly(String name)
 		{
 			Byte[] assemblyData = null;
-			Byte[] data_size = new Byte[4];
+			Byte[] count_buffer = new Byte[4];
 			Stream fs = null;
 			int total_len = 0;
 			int current_len = 0;
@@ -70,7 +69,7 @@ namespace Sierra2
 					// keeps fs usable so it can be rewound for the second pass.
 					do
 					{ // Calculate uncompressed size
-						current_len = gzip.Read(data_size, 0, 4);
+						current_len = gzip.Read(count_buffer, 0, 4);
 						total_len += current_len;
 					} while (current_len > 0);
 				}
@@ -149,7 +148,7 @@ namespace Sierra2
 				// Exceptions escaping App.Start are swallowed, so the process ends without output.
 				App.Start(args);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 		}
