@@ -17,7 +17,7 @@ namespace Sierra2
 		/// Logs the exception with the file, method, line and column of its first stack frame, plus
 		/// every loader exception for type-load failures, then exits with code 0.
 		/// </summary>
-		static void MyHandler(object sender, UnhandledExceptionEventArgs args)
+		static void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
 		{
 			Exception e = (Exception)args.ExceptionObject;
 			String s = e.ToString();
@@ -32,9 +32,8 @@ namespace Sierra2
             // not expanded.
             if(e.GetType() == typeof(System.Reflection.ReflectionTypeLoadException))
             {
-				var ty = e as System.Reflection.ReflectionTypeLoadException;
-				var err = ty.LoaderExceptions;
-				foreach (var ex in err)
+				var load_exception = e as System.Reflection.ReflectionTypeLoadException;
+				foreach (var ex in load_exception.LoaderExceptions)
 				{
 					s+="\r\n"+ex.ToString();
 				}
@@ -46,7 +45,7 @@ namespace Sierra2
 
 		public static void Start(string[] args)
 		{
-			AppDomain.CurrentDomain.UnhandledException += MyHandler;
+			AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionHandler;
 
 			String AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Elmetec\";
 			Program.AppDataPath = AppData;
@@ -80,14 +79,9 @@ namespace Sierra2
 			{ // Dispaly the text console in a window
 				Application.EnableVisualStyles();
 				var console_form = new Sierra2ConsoleForm();
-				var wrapper = new Action(() =>
-				{
-					new ConsoleApp(applicationPath, true);
-				});
-
 				// With console mode set, the ConsoleApp constructor starts the background polling
 				// thread and returns, so this thread ends soon after starting.
-				var t = new Thread(new ThreadStart(wrapper)); // Start the backend in a seperate thread for GUI enabled console
+				var t = new Thread(() => new ConsoleApp(applicationPath, true)); // Start the backend in a seperate thread for GUI enabled console
 				t.Start();
 
 				// Run blocks until the window closes. The background polling thread then does not
