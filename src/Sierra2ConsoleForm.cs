@@ -66,10 +66,6 @@ namespace Sierra2
 				{
 					// okay, form is disposed already so ignore the message
 				}
-				catch
-				{
-					throw;
-				}
 			}
 			else
 			{
@@ -140,7 +136,7 @@ namespace Sierra2
 			e.DrawBackground();
 			using (var brush = new SolidBrush(item.Color))
 				e.Graphics.DrawString(item.Text, e.Font, brush,
-					new PointF(FormConsole.GetItemRectangle(index).Location.X, FormConsole.GetItemRectangle(index).Location.Y)
+					FormConsole.GetItemRectangle(index).Location
 				);
 			e.DrawFocusRectangle();
 		}
